@@ -85,11 +85,7 @@ namespace UnityEngine
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, samples = new float[lengthSamples * channels] };
 
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            data.CopyTo(samples, offsetSamples);
-            return true;
-        }
+        public void SetData(float[] data, int offsetSamples) => data.CopyTo(samples, offsetSamples);
     }
 
     public class AudioSource : Component
